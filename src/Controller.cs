@@ -349,7 +349,7 @@ namespace ZK2000_Armflash
                     }
                     else if (ret == -1)
                     {
-                        int rAddr = Cnv.byte2Int(sendData, 0);
+                        int rAddr = (int)Cnv.byte2Int(sendData, 0);
                         main.Resultat("ERR_FLASH_NOANSWER {0:X04} Addr {1:X02} {2:X02}",
                            block.Addr, sendData[0], sendData[1]);
                         Console.WriteLine("ERR_FLASH_NOANSWER {0:X04}", block.Addr);
@@ -484,9 +484,8 @@ namespace ZK2000_Armflash
         {
             byte[] answer = hostHandler.ReadPlatinenHeader(client, tsgAddr,
                 boardAddr);
-            // At least 10 bytes are required, but PlatinenHeaderAuswertung reads up to index 10,
-            // so it needs 11.
-            if (answer != null && answer.Length >= 10)
+            // PlatinenHeaderAuswertung reads up to index 10, so at least 11 bytes are required.
+            if (answer != null && answer.Length >= 11)
             {
                 String ret = PlatinenHeaderAuswertung(answer);
                 // Anzeige der Werte in Erfolge 
@@ -506,11 +505,11 @@ namespace ZK2000_Armflash
             UInt16 version = Cnv.byte2Short(answer, 7);
 
             string aktStr = String.Format("{0}.{1}",
-                Cnv.hex2str(answer, 6, 1),
-                Cnv.hex2str(answer, 5, 1));
+                Cnv.hex2str(answer, 6, 1, null),
+                Cnv.hex2str(answer, 5, 1, null));
             string progStr = String.Format("{0}.{1}",
-                Cnv.hex2str(answer, 10, 1),
-                Cnv.hex2str(answer, 9, 1));
+                Cnv.hex2str(answer, 10, 1, null),
+                Cnv.hex2str(answer, 9, 1, null));
 
             string txt = String.Format("aktuelle  Firmware: Version {0}   CRC {1:X04}",
                 aktStr, cs);
@@ -527,9 +526,8 @@ namespace ZK2000_Armflash
             byte[] data = hostHandler.ReadNetworkConfig(client, tsgAddr);
 
             // Layout, 21 bytes: DHCP flag, IP, mask, gateway (4 bytes each), a 2-byte port in a
-            // 4-byte slot, then the current IP. A 17-byte reply therefore passes this check but
-            // runs past the end when the current IP is read.
-            if (data.Length < 17)
+            // 4-byte slot, then the current IP. No reply or a shorter one is rejected.
+            if (data == null || data.Length < 21)
                 return null;
 
             int p = 0;

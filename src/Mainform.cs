@@ -319,9 +319,8 @@ namespace ZK2000_Armflash
 			else
 			{
 				uint size = firmware.getSize();
-				// The format ends in "]" although it opens with "(", so the size shows as, for
-				// example, "0x0400 (1024]".
-				roSize.Text = string.Format("0x{0:X04} ({1}]", size, size);
+				// For example "0x0400 (1024)".
+				roSize.Text = string.Format("0x{0:X04} ({1})", size, size);
 				size = firmware.getChecksum();
 				roChecksum.Text = string.Format("{0:X04}", size);
 				string version = firmware.getVersion();
@@ -334,7 +333,7 @@ namespace ZK2000_Armflash
 		private void showFirmwareParmsPlatine()
 		{
 			uint size = firmware.getSize();
-			roSize.Text = string.Format("0x{0:X04} ({1}]", size, size);
+			roSize.Text = string.Format("0x{0:X04} ({1})", size, size);
 
 			size = firmware.GetCheckSumPlatine();
 			roChecksum.Text = string.Format("{0:X04}", size);
@@ -784,7 +783,7 @@ namespace ZK2000_Armflash
 						// The block number sent to the controller comes from the block's address,
 						// not its list index. For example, Addr 0x400 with BlockSize 128 gives
 						// block 8.
-						blockNummer = (uint)((ulong)fb.Addr/firmware.BlockSize);
+						blockNummer = (uint)((ulong)fb.Addr/(ulong)firmware.BlockSize);
 						// Content in Flashdatenbereich kopieren
 						System.Array.Copy(fb.Content, 0, flashData,0,fb.Content.Length);
 						const byte normal = 0x00;
@@ -890,7 +889,7 @@ namespace ZK2000_Armflash
 				byte [] flashData = new byte[fb.Content.Length];	// Block mit Nullen
 
 				// Block number derived from the address, as in startFlash: Addr 0x400 / 128 = 8.
-				blockNummer = (uint)((ulong)fb.Addr/firmware.BlockSize);
+				blockNummer = (uint)((ulong)fb.Addr/(ulong)firmware.BlockSize);
 				const byte normal = 0x00;
 				int result = sendBlock(tsgAddr, normal, blockNummer, flashData);
 				if(result!=0)
@@ -1101,7 +1100,7 @@ namespace ZK2000_Armflash
 
 						// Derived the same way as when flashing, so reading and flashing address
 						// the same block for a given file block.
-						blockNummer = (uint)((ulong)fb.Addr/firmware.BlockSize);
+						blockNummer = (uint)((ulong)fb.Addr/(ulong)firmware.BlockSize);
 						// Content in Flashdatenbereich kopieren
 						Array.Copy(fb.Content, 0, ramBlock,0,fb.Content.Length);
 						// The flag 0x01 is passed to ReadMemoProg. Flashing passes 0x00 to

@@ -372,7 +372,7 @@ namespace ZK2000_Armflash.TCP
                 else if (recLen == 4) {     //	CMD_ANSWER
                     ins.abs = rec[POS_ADR];
                     ins.adr = ADR_MASTER;
-                    ins.Cmd = HostProtocol.CMD_POLL;
+                    ins.Cmd = HostProtocol.CMD_ANSWER;
                     ins.Data[0] = rec[POS_ABS];
                     ins.DataLen = 1;
                 }

@@ -7,6 +7,9 @@ using ZK2000_Armflash.Tools;
 
 namespace ZK2000_Armflash.TCP
 {
+    public delegate int ByteHandler(byte c, ref PROTOKOLL dq, int zeit);
+    public delegate int DSHandler(ref PROTOKOLL pr, Komm komm1);
+
     /// <summary>
     /// Shared communication base class: a worker thread calls readWrite, which moves received data
     /// into dQ and sends entries from sendQ; subclasses supply read1, genericWrite and IsOpen.

@@ -225,6 +225,10 @@ namespace ZK2000_Armflash.Tools {
         /// <param name="hex">Input byte-array, containing the data</param>
         /// <param name="separator">Character, which is placed after every byte as separator. Use null if no separator is needed.</param>
         /// <returns>resulting string</returns>
+        public static string hex2str(byte[] hex) {
+            return hex2str(hex, null);
+        }
+
         public static string hex2str(byte[] hex, char? separator) {
             // A null array gives an empty string, or just the separator when one is given.
             if (hex == null) {
@@ -395,13 +399,25 @@ namespace ZK2000_Armflash.Tools {
         }
 
         /// <summary>
+        /// Mono cannot shell-execute a file that is not a program, so there the file is handed to
+        /// the desktop's file opener, xdg-open.
+        /// </summary>
+        private static void setShellFile(Process p, string file) {
+            p.StartInfo.FileName = file;
+            if (Environment.OSVersion.Platform == PlatformID.Unix) {
+                p.StartInfo.FileName = "xdg-open";
+                p.StartInfo.Arguments = "\"" + file + "\"";
+            }
+        }
+
+        /// <summary>
         /// This method will start an external process. 
         /// </summary>
         /// <param name="process_name"></param>
         /// <returns></returns>
         public static Process Proceed(string fileName) {
             Process p = new Process();
-            p.StartInfo.FileName = fileName;
+            setShellFile(p, fileName);
             try {
                 // Start opens the file through the shell association when FileName is not an
                 // executable.
@@ -690,7 +706,7 @@ namespace ZK2000_Armflash.Tools {
             if (file == null)
                 return null;
 
-            p.StartInfo.FileName = file;
+            setShellFile(p, file);
 
             try {
                 p.Start();

@@ -1,0 +1,98 @@
+using System.Linq;
+using System.Text;
+using ZK2000_Armflash.Network;
+using ZK2000_Armflash.TCP;
+using ZK2000_Armflash.Tools;
+using Xunit;
+
+namespace ZK2000_Armflash.Tests
+{
+    /// <summary>
+    /// The codecs the jobs rest on: host-protocol frames, Blowfish, the configuration telegram.
+    /// </summary>
+    public class RuleTests
+    {
+        static HostProtocol.REC Frame(params byte[][] reads)
+        {
+            HostProtocol framer = new HostProtocol();
+            PROTOKOLL dq = new PROTOKOLL(0);
+            int r = 0;
+            foreach (byte[] read in reads)
+            {
+                foreach (byte b in read)
+                {
+                    r = framer.byteHandler(b, ref dq, 1000);
+                }
+            }
+            Assert.Equal(Komm.DS_READY, r);
+            return HostProtocol.REC.getInstance(dq.rData, dq.rLen);
+        }
+
+        [Fact]
+        public void HostProtocolFrames()
+        {
+            // CRC-16/ARC, low byte first
+            Assert.Equal(0xBB3D, HostProtocol.makeCrc(Encoding.ASCII.GetBytes("123456789"), 0, 9));
+            byte[] cmd = HostProtocol.genCmd(5, HostProtocol.CMD_GETIP, new byte[] { 0xAA, 0xBB }, 2);
+            Assert.Equal(new byte[] { HostProtocol.STX, 6, 5, 0, HostProtocol.CMD_GETIP, 0xAA, 0xBB }, cmd.Take(7));
+            ushort crc = HostProtocol.makeCrc(cmd, 1, cmd.Length - 3);
+            Assert.Equal(new[] { (byte)crc, (byte)(crc >> 8) }, cmd.Skip(7));
+            Assert.Equal(cmd.Skip(2), HostProtocol.REC.genRec(HostProtocol.CMD_GETIP, 5, 0, new byte[] { 0xAA, 0xBB }, 2).Skip(2).Take(3).Concat(cmd.Skip(5)));
+            Assert.Null(HostProtocol.genCmd(5, HostProtocol.CMD_GETIP, new byte[1], 2));
+
+            // a frame split across reads is assembled; its data is parsed
+            byte[] answer = HostProtocol.REC.genRec(HostProtocol.CMD_ANSWER, 0, 1, new byte[] { 7, 8, 9 }, 3);
+            HostProtocol.REC rec = Frame(answer.Take(4).ToArray(), answer.Skip(4).ToArray());
+            Assert.Equal(HostProtocol.CMD_ANSWER, rec.Cmd);
+            Assert.Equal(new byte[] { 7, 8, 9 }, rec.Data.Take(rec.DataLen));
+
+            // the 3-byte poll and the 4-byte short answer with its status at POS_ABS
+            Assert.True(Frame(new byte[] { HostProtocol.STX, 2, HostProtocol.ADR_PC }).IsPollPC());
+            rec = Frame(new byte[] { HostProtocol.STX, 3, 1, 0 });
+            Assert.Equal(HostProtocol.CMD_ANSWER, rec.Cmd);
+            Assert.Equal(1, rec.DataLen);
+            Assert.Equal(0, rec.Data[0]);
+
+            // a length running past the bytes received is rejected
+            Assert.Null(HostProtocol.REC.getInstance(answer, answer.Length - 3));
+        }
+
+        [Fact]
+        public void BlowfishRoundTrip()
+        {
+            Blowfish.Blowfish_Init(Blowfish.BlowfishCtxMac, Encoding.Default.GetBytes("TESTKEY"), 7);
+            byte[] plain = Enumerable.Range(0, 72).Select(i => (byte)(i * 5)).ToArray();
+            byte[] data = (byte[])plain.Clone();
+            Blowfish.BlowfishEncryptBin(Blowfish.BlowfishCtxMac, data, (ushort)data.Length);
+            Assert.NotEqual(plain, data);
+            Blowfish.BlowfishDecryptBin(Blowfish.BlowfishCtxMac, data, (ushort)data.Length);
+            Assert.Equal(plain, data);
+        }
+
+        [Fact]
+        public void ConfigTelegramSerializesAndReadsBack()
+        {
+            byte[] request = MacConfigTele.GetConfigRequestData();
+            Assert.Equal(72, request.Length);
+            MacConfigTele tele = MacConfigTele.GetInstance(request);
+            Assert.Equal(0x20, tele.teleTyp);
+
+            tele.flags = 1;
+            tele.ipAddr = new byte[] { 127, 0, 0, 2 };
+            tele.iPort = 10001;
+            tele.SetName("Tor Nord");
+            tele.SetSeialNo("123456789012345");
+            tele.SetMacAddr("001A2B3C4D5E");
+            MacConfigTele back = MacConfigTele.GetInstance(tele.Serialize());
+            Assert.Equal("Tor Nord  127.0.0.2", back.ToString());
+            Assert.Equal(1, back.flags);
+            Assert.Equal(10001, back.iPort);
+            Assert.Equal("123456789012", Encoding.Default.GetString(back.serNo));
+            Assert.Equal(new byte[] { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E }, back.macAddr);
+
+            Assert.Null(MacConfigTele.GetInstance(request.Take(71).ToArray()));
+            request[6] ^= 1;
+            Assert.Null(MacConfigTele.GetInstance(request));
+        }
+    }
+}
