@@ -217,6 +217,10 @@ namespace ZK2000_Armflash.Tools {
         }
 
 
+        public static string hex2str(byte[] hex) {
+            return hex2str(hex, null);
+        }
+
         /// <summary>
         /// Converts a byte-array as string with a separator character.
         /// e.g A0 4E A1 
@@ -225,10 +229,6 @@ namespace ZK2000_Armflash.Tools {
         /// <param name="hex">Input byte-array, containing the data</param>
         /// <param name="separator">Character, which is placed after every byte as separator. Use null if no separator is needed.</param>
         /// <returns>resulting string</returns>
-        public static string hex2str(byte[] hex) {
-            return hex2str(hex, null);
-        }
-
         public static string hex2str(byte[] hex, char? separator) {
             // A null array gives an empty string, or just the separator when one is given.
             if (hex == null) {

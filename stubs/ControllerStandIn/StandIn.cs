@@ -32,7 +32,7 @@ namespace ControllerStandIn
         public readonly byte[] BoardTypes = { (byte)'D', (byte)'M', (byte)'R', (byte)'W' };
 
         // what the program writes
-        public readonly MacConfigTele Config = new MacConfigTele();
+        public readonly MacConfigTele Config = MacConfigTele.GetInstance(MacConfigTele.GetConfigRequestData());
         public readonly Dictionary<uint, byte[]> CpuBlocks = new Dictionary<uint, byte[]>();
         public readonly Dictionary<uint, byte[]> UdpBlocks = new Dictionary<uint, byte[]>();
         public readonly ushort[] BoardCrc = new ushort[4], BoardVersion = { 0x0105, 0x0105, 0x0105, 0x0105 };
@@ -49,8 +49,6 @@ namespace ControllerStandIn
             this.ip = ip;
             this.port = port;
             this.zk3000 = zk3000;
-            Array.Copy(Encoding.Default.GetBytes("@ask@"), Config.hdr, Config.hdr.Length);
-            Array.Copy(Encoding.Default.GetBytes("IXDALIN-AMC"), Config.kennung, Config.kennung.Length);
             Config.SetName("Controller");
             Config.SetSeialNo("000000004711");
             Config.SetMacAddr("001A2B3C4D5E");
