@@ -458,13 +458,17 @@ namespace ZK2000_Armflash
 
             FirmwareHandling.Firmware.FirmwareBlock block = main.firmware.binList[blockNo];
             int addr16 = (int)(block.Addr);
-            byte[] blockData = new byte[block.Content.Length];
+            // Four extra bytes, because the reply carries the block number in front of the content.
+            byte[] blockData = new byte[block.Content.Length + 4];
 
             // The block number, not a flash address, is passed as the address of the SD read.
             int ret = readSDBlock(tsgAddr, 0x00, blockNo,
              blockData);
             if (ret > 0)
             {
+                // The content starts at offset 4, behind the block number.
+                Array.Copy(blockData, 4, blockData, 0, block.Content.Length);
+                Array.Resize(ref blockData, block.Content.Length);
                 // Inhalt vom Block anzeigen 
                 main.Resultat(Cnv.DumpMemo(blockData, 0, block.Content.Length));
 

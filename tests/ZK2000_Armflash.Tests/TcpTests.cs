@@ -50,8 +50,13 @@ namespace ZK2000_Armflash.Tests
             Assert.Contains("Die Firmwaredatei zum Flashspeicher kopiert", Memo());
             Ui.Click(f, "btnVglSDCard", "btnVglSDCard_Click");
             Assert.Contains("Die Firmwaredatei zur SD-Karte kopiert", Memo());
+            Ui.Get<NumericUpDown>(f, "udBlockNo").Value = 5;
+            Ui.Click(f, "btnReadBlock", "btnReadBlock_Click");
+            Assert.Contains("gleich", f.memo.Lines);
 
             f.firmware.binList[5].Content[9] ^= 0xFF;
+            Ui.Click(f, "btnReadBlock", "btnReadBlock_Click");
+            Assert.Contains("ungleich", f.memo.Lines);
             Ui.Click(f, "btnVglMemo", "btnVglMemo_Click");
             Assert.Contains("Read Sektor 1 Block 1 ungleich", Memo());
             Assert.Contains("Die Firmware wurde nicht in den Flashspeicher kopiert", Memo());
