@@ -619,9 +619,9 @@ namespace ZK2000_Armflash.Tools {
             // column step. The column separator only appears if i reaches exactly 7.
             for (int i = 0; i < 16; i++) {
                 int shift = 0;
-                // Columns past len are padded with ".." so short lines keep the same hex-column
-                // layout.
-                string hex = i < len ? formatContent(Content, pos + i, bitWidth, isLsbFirst, out shift) : "..";
+                // Columns past len are padded with ".. ", as wide as a one-byte cell, so short
+                // lines keep the same hex-column layout.
+                string hex = i < len ? formatContent(Content, pos + i, bitWidth, isLsbFirst, out shift) : ".. ";
 
                 result += hex;
                 if (i == 7) result += "  ";
@@ -714,6 +714,9 @@ namespace ZK2000_Armflash.Tools {
             catch (Exception ex) {
                 // The error text is returned, not shown; the caller decides how to report it.
                 return ex.Message;
+            }
+            finally {
+                p.Dispose();
             }
 
             return null;

@@ -156,10 +156,10 @@ namespace ZK2000_Armflash.Tools
             }
 
 
-            // With createIfNotExists and tryParents both false, only a set already loaded for
-            // exactly Application.CurrentCulture is enumerated. Parent cultures are not consulted.
+            // With createIfNotExists and tryParents both true, the set for
+            // Application.CurrentCulture is loaded if needed, falling back to its parent cultures.
             ResourceSet rs = resMan.GetResourceSet(Application.CurrentCulture,
-              false, false);
+              true, true);
             System.Collections.IDictionaryEnumerator id = rs.GetEnumerator();
             while (id.MoveNext())
             {
@@ -353,13 +353,15 @@ namespace ZK2000_Armflash.Tools
         }
 
         /// <summary>
-        /// Searches public fields only and matches the exact type ToolTip. The first non-null one
-        /// is returned, or null if there is none.
+        /// Searches public and non-public instance fields, as the designer declares the tooltip
+        /// private, and matches the exact type ToolTip. The first non-null one is returned, or
+        /// null if there is none.
         /// </summary>
         private ToolTip findHint(Form f)
         {
             Type t = f.GetType();
-            System.Reflection.FieldInfo[] members = t.GetFields();
+            System.Reflection.FieldInfo[] members = t.GetFields(System.Reflection.BindingFlags.Instance
+                | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             foreach (System.Reflection.FieldInfo fi in members)
             {
                 object o = fi.GetValue(f);
@@ -533,6 +535,7 @@ namespace ZK2000_Armflash.Tools
                 if (table.Get(key) == null)
                 {
                     table[key] = c.Text;
+                    hasChanged = true;
                 }
             }
         }

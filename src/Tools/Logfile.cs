@@ -36,15 +36,14 @@ namespace ZK2000_Armflash.Tools
 
         /// <summary>
         /// Constructor Logfile
-        /// open file with mode create
+        /// open file with mode append
         /// initialize variables
         /// </summary>
         /// <param name="filename"></param>
         public Logfile(string filename)
         {
-            // CreateNew fails when the file already exists, so getInstance(fileName) returns null
-            // for an existing log.
-            fileMode = FileMode.CreateNew;
+            // Append creates the file or goes on writing behind an existing log.
+            fileMode = FileMode.Append;
             init(filename, fileMode);
         }
 
@@ -203,7 +202,7 @@ namespace ZK2000_Armflash.Tools
             uint sec = (uint)(dt.Second + dt.Minute * 60 +
                   dt.Hour * 3600);
             sec = sec * 1000;
-            echtzeit = (int)sec - (tickTime % 86400000);
+            echtzeit = (int)sec - (int)((uint)tickTime % 86400000);
 
             return sec;
         }
@@ -219,12 +218,14 @@ namespace ZK2000_Armflash.Tools
                 return;
             }
 
-            int tm = Environment.TickCount;
-	        tm += echtzeit;
+            // TickCount is read unsigned and summed in 64 bits, so it neither turns negative
+            // after about 25 days nor overflows when the offset is added.
+            long ticks = (uint)Environment.TickCount + (long)echtzeit;
+            int tm = (int)(ticks % 86400000);
 
             // day only detects a rollover, which refreshes currDate and the offset. The first line
             // of each new day also gets a dd.MM.yyyy date line.
-            int day = tm / 86400000;
+            int day = (int)(ticks / 86400000);
 	        tm = tm % 86400000;
 	        int hour = (tm / 3600000);
 	        tm = tm % 3600000;
@@ -282,10 +283,10 @@ namespace ZK2000_Armflash.Tools
         /// </summary>
         public String getTimeString()
         {
-            int tm = Environment.TickCount;
-            tm += echtzeit;
+            long ticks = (uint)Environment.TickCount + (long)echtzeit;
+            int tm = (int)(ticks % 86400000);
 
-            int day = tm / 86400000;
+            int day = (int)(ticks / 86400000);
             tm = tm % 86400000;
             int hour = (tm / 3600000);
             tm = tm % 3600000;

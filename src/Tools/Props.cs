@@ -222,7 +222,7 @@ namespace ZK2000_Armflash.Tools
                 return;
             }
             propList.Set(key, value.ToString());
-
+            this.save();
         }
 
         public Int64 readLong(String key, Int64 defValue)
@@ -365,7 +365,7 @@ namespace ZK2000_Armflash.Tools
             }
             for(int i = 0;i < propList.Count;i++)
             {
-                if (propList.GetKey(i).Equals(key))
+                if (propList.GetKey(i).Equals(key, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
@@ -411,7 +411,7 @@ namespace ZK2000_Armflash.Tools
             }
             byte[] valueBytes = Encoding.ASCII.GetBytes(valueString);
             byte[] encryptedBytes = encrypt(valueBytes, valueBytes.Length, aesKey);
-            string encryptedStr = Encoding.ASCII.GetString(encryptedBytes); 
+            string encryptedStr = Cnv.hex2str(encryptedBytes);
             return encryptedStr;
         }
 
@@ -511,6 +511,7 @@ namespace ZK2000_Armflash.Tools
                 throw new ArgumentNullException("Key");
             }
             byte[] encrypted = null;
+            Key = (byte[])Key.Clone();
             using (Aes AESCipher = Aes.Create())
             {
                 AESCipher.Key = Key;
@@ -519,7 +520,7 @@ namespace ZK2000_Armflash.Tools
                 byte[] cipherTextEncrypted = PerformCryptography(cryptoTransform, plainText);
                 encrypted = addIv(cipherTextEncrypted, IV);
             }
-            // Clear our key
+            // Clear our copy of the key
             Array.Clear(Key, 0, Key.Length);
             return encrypted;
         }
@@ -573,9 +574,7 @@ namespace ZK2000_Armflash.Tools
             }
             catch (Exception)
             {
-                plainText = new byte[cipherText1.Length];
-                Array.Copy(cipherText1, plainText, cipherText1.Length);
-                return plainText;
+                return null;
             }
             if (cipherText == null || cipherText.Length <= 0)
             {
@@ -591,7 +590,7 @@ namespace ZK2000_Armflash.Tools
             }
 
 
-
+            Key = (byte[])Key.Clone();
             using (Aes AESCipher = Aes.Create())
             {
                 AESCipher.Key = Key;
@@ -599,7 +598,7 @@ namespace ZK2000_Armflash.Tools
                 ICryptoTransform cryptoTransform = AESCipher.CreateDecryptor(AESCipher.Key, AESCipher.IV);
                 plainText = PerformCryptography(cryptoTransform, cipherText);
             }
-            // Clear our key
+            // Clear our copy of the key
             Array.Clear(Key, 0, Key.Length);
             return plainText;
         }
@@ -620,6 +619,7 @@ namespace ZK2000_Armflash.Tools
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
             return transformedData;
@@ -634,6 +634,7 @@ namespace ZK2000_Armflash.Tools
                 return;
             }
             propList.Set(key, value.ToString());
+            this.save();
         }
     }
 }

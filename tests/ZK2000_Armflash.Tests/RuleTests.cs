@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text;
 using ZK2000_Armflash.Network;
@@ -8,7 +9,8 @@ using Xunit;
 namespace ZK2000_Armflash.Tests
 {
     /// <summary>
-    /// The codecs the jobs rest on: host-protocol frames, Blowfish, the configuration telegram.
+    /// The codecs the jobs rest on: host-protocol frames, Blowfish, the configuration telegram,
+    /// the property file.
     /// </summary>
     public class RuleTests
     {
@@ -93,6 +95,31 @@ namespace ZK2000_Armflash.Tests
             Assert.Null(MacConfigTele.GetInstance(request.Take(71).ToArray()));
             request[6] ^= 1;
             Assert.Null(MacConfigTele.GetInstance(request));
+        }
+
+        [Fact]
+        public void PropertyFileSavesEveryWriteAndReadsEncryptedValuesBack()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "props.ini");
+            File.Delete(file);
+            Props p = new Props(file);
+            p.writeDouble("Faktor", 1.5);
+            p.writeValue("Anzahl", 7);
+            Props q = new Props(file);
+            Assert.Equal(1.5, q.readDouble("Faktor", 0));
+            Assert.Equal(7, q.readInt("Anzahl", 0));
+            Assert.True(q.containsKey("FAKTOR"));
+
+            // one key array serves several values in a row
+            byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            p.writeEncryptedString("Tor1", "Tor Nord", key);
+            p.writeEncryptedString("Tor2", "Tor Sued", key);
+            Assert.Equal("Tor Nord", p.readEncryptedString("Tor1", null, key));
+            Assert.Equal("Tor Sued", p.readEncryptedString("Tor2", null, key));
+            Assert.Equal("Tor Ost", Props.decryptString(Props.encryptString("Tor Ost", key), key));
+            // a stored value cut short decrypts to nothing, so the default is read
+            p.writeString("Tor1", p.readString("Tor1").Substring(0, 34));
+            Assert.Equal("leer", p.readEncryptedString("Tor1", "leer", key));
         }
     }
 }

@@ -97,6 +97,14 @@ namespace ZK2000_Armflash.Tests
             {
                 Assert.Contains("Ergebnis 42", new StreamReader(fs, System.Text.Encoding.Default).ReadToEnd());
             }
+            // a log opened on an existing file goes on behind its lines
+            string earlier = Path.Combine(Path.GetTempPath(), "earlier.txt");
+            File.WriteAllText(earlier, "alt\r\n");
+            Tools.Logfile again = Tools.Logfile.getInstance(earlier);
+            again.msg("neu");
+            again.close();
+            Assert.StartsWith("alt", File.ReadAllText(earlier));
+            Assert.Contains("neu", File.ReadAllText(earlier));
 
             Ui.Call(f, "memo_MouseDoubleClick", null, null);
             Ui.Call(f, "cons_MouseDoubleClick", null, null);
@@ -109,6 +117,8 @@ namespace ZK2000_Armflash.Tests
                 .Invoke(b, new object[] { new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0) });
             Assert.Equal(f.hint.GetToolTip(b), f.lHelp.Text);
             Assert.StartsWith("Fragt per UDP-Broadcast", f.lHelp.Text);
+            // the designer's tooltips are harvested for translation
+            Assert.Equal(f.hint.GetToolTip(b), Tools.Local.loadString("Mainform.btnUdpGetConf.hint"));
             f.Close();
         }
     }
