@@ -314,11 +314,12 @@ namespace ZK2000_Armflash
                         break;
                     }
                     FirmwareHandling.Firmware.FirmwareBlock block = firmware.binList[iBlock];
-                    // A missing block is skipped without advancing iBlock, so a null entry would
-                    // make this loop spin forever. getInstance never adds null, so binList holds
-                    // none.
+                    // A missing block is skipped; iBlock advances past it.
                     if (block == null || block.Content == null)
+                    {
+                        iBlock++;
                         continue;
+                    }
                     firmware.currFlashAddr = block.Addr;
                     byte[] sendData = new byte[block.Content.Length + 4]; // + crc16
                     // The first 4 bytes carry the block address offset by 16 (the header length);
@@ -419,10 +420,10 @@ namespace ZK2000_Armflash
         {
             int ret = -1;
 
-            // answer[0] is the status byte. A null answer or one shorter than 2 bytes counts as no
-            // reply (-1).
+            // answer[0] is the status byte, followed by the 2-byte address. A null answer or one
+            // shorter than 3 bytes counts as no reply (-1).
             byte[] answer = hostHandler.sendBlock(client, tsgAddr, boardAddr, data, sendLen);
-            if (answer != null && answer.Length >= 2)
+            if (answer != null && answer.Length >= 3)
             {
                 ret = answer[0];
                 int rAddr = Cnv.byte2Short(answer, 1);

@@ -203,7 +203,7 @@ namespace ZK2000_Armflash
 			}
 			cbIpTsg8.Items.Insert(0, ipAddr);
 			cbIpTsg8.Text = ipAddr;
-			cbIpTsg8.SelectedItem = 0;
+			cbIpTsg8.SelectedIndex = 0;
 
 		}
 
@@ -618,6 +618,7 @@ namespace ZK2000_Armflash
 					ret = udp.ReceiveLen;
 					if(udp.ReceiveLen>0)
 					{
+						flashBuf = new byte[udp.ReceiveLen];
 						Array.Copy(udp.ReceiveBuffer, flashBuf, udp.ReceiveLen);
 						// Tele-Interpretation
 						Network.MacTele answerTele = Network.MacTele.Deserialize(flashBuf, 0, udp.ReceiveLen);
@@ -688,6 +689,7 @@ namespace ZK2000_Armflash
 				ret = udp.ReceiveLen;
 				if(udp.ReceiveLen>0)
 				{ // Netterg endefangen
+					flashBuf = new byte[udp.ReceiveLen];
 					Array.Copy(udp.ReceiveBuffer, flashBuf, udp.ReceiveLen);
 					// Tele-Interpretation
 						Network.MacTele answer = Network.MacTele.Deserialize(flashBuf, 0, udp.ReceiveLen);
@@ -774,6 +776,7 @@ namespace ZK2000_Armflash
 						FirmwareHandling.Firmware.FirmwareBlock fb = firmware.binList[block];
 						if(fb==null || fb.Content==null)
 						{ //kein valider Block
+							block++;
 							continue;
 						}
 
@@ -1093,6 +1096,7 @@ namespace ZK2000_Armflash
 						FirmwareHandling.Firmware.FirmwareBlock fb = firmware.binList[block];
 						if(fb==null || fb.Content==null)
 						{ //kein valider Block
+							block++;
 							continue;
 						}
 						firmware.currFlashAddr = fb.Addr;
@@ -1200,6 +1204,7 @@ namespace ZK2000_Armflash
 						FirmwareHandling.Firmware.FirmwareBlock fb = firmware.binList[block];
 						if(fb==null || fb.Content==null)
 						{ //kein valider Block
+							block++;
 							continue;
 						}
 						firmware.currFlashAddr = fb.Addr;

@@ -167,6 +167,12 @@ namespace ZK2000_Armflash
                     this.writeString(TCPIP09, (String)(main.cbIpTsg8.Items[c]));
                 }
             }
+            // Keys past the list are removed, so addresses taken out of it do not come back.
+            foreach (String key in new String[] { TCPIP01, TCPIP02, TCPIP03, TCPIP04, TCPIP05,
+                TCPIP06, TCPIP07, TCPIP08, TCPIP09 }.Skip(main.cbIpTsg8.Items.Count))
+            {
+                this.removeKey(key);
+            }
             ZK2000_Armflash.Properties.Settings.Default.Save();
 
         }

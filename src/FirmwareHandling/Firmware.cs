@@ -73,7 +73,9 @@ namespace ZK2000_Armflash.FirmwareHandling
             FirmwareBuffer = new byte[fi.Length + SECTOR_SIZE];
 
             bool ret = false;
-            inp = new BinaryReader(File.Open(FileName, FileMode.Open));
+            // Opened for reading only, shared with readers, and closed by using also when reading
+            // or building the header throws.
+            using (inp = new BinaryReader(File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
             if (inp != null)
             {
 

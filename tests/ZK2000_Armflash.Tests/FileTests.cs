@@ -77,6 +77,12 @@ namespace ZK2000_Armflash.Tests
                 Assert.Equal("0400", Ui.Text(f, "roStart"));
                 Assert.Equal(8, f.firmware.binList.Count);
 
+                // a file that another program holds open for reading loads as well
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    Assert.NotNull(Firmware.GetInstance(path, 128, false));
+                }
+
                 image[100] ^= 1;
                 File.WriteAllBytes(path, image);
                 Assert.Null(Firmware.GetInstance(path, 128, false));

@@ -28,11 +28,14 @@ namespace ZK2000_Armflash.Tests
             Assert.Equal(2500u, g.WaitSteuerungTimeout);
             Assert.Equal("127.0.0.5", g.cbIpTsg8.Text);
             Assert.Equal("127.0.0.6", g.cbIpTsg8.Items[1]);
-            // a control timeout outside 100..10000 is loaded as 1000
+            // a control timeout outside 100..10000 is loaded as 1000; an address taken out of
+            // the list stays out
             g.WaitSteuerungTimeout = 50;
+            g.cbIpTsg8.Items.RemoveAt(1);
             g.Close();
             Mainform h = Ui.Open();
             Assert.Equal(1000u, h.WaitSteuerungTimeout);
+            Assert.Equal(1, h.cbIpTsg8.Items.Count);
             h.Close();
         }
 
