@@ -1708,7 +1708,10 @@ namespace ZK2000_Armflash
 				{
 					if(udpHost.empfQueue.Count>0)
 					{
-						data = udpHost.empfQueue.Dequeue();
+						lock (udpHost.empfQueue)
+						{
+							data = udpHost.empfQueue.Dequeue();
+						}
 						this.Resultat("UDPrecv {0}", data.Length);
 						result = 1;
 						// Replies are encrypted with the same Blowfish context as the request,
@@ -1756,7 +1759,10 @@ namespace ZK2000_Armflash
 				{
 					if (udpHost.empfQueue.Count>0)
 					{
-						data = udpHost.empfQueue.Dequeue();
+						lock (udpHost.empfQueue)
+						{
+							data = udpHost.empfQueue.Dequeue();
+						}
 						this.Resultat("UDPrecv {0}", data.Length);
 						result = 1;
 						pollTele = MacPollTele.GetInstance(data);

@@ -130,11 +130,10 @@ namespace ZK2000_Armflash.Network
             macTele.TeleArt = data[index++];
             macTele.TeleAction = data[index++];
 
-            // The data length is worked out as length - index with index starting at offset, so a
-            // non-zero offset gives too few data bytes.
-            macTele.Data = new byte[length - index];
-            Array.Copy(data, index, macTele.Data, 0, length - index);
-            macTele.DataLen = (ushort)(length - index);
+            // The telegram runs from offset for length bytes, so the data ends at offset + length.
+            macTele.Data = new byte[offset + length - index];
+            Array.Copy(data, index, macTele.Data, 0, offset + length - index);
+            macTele.DataLen = (ushort)(offset + length - index);
 
             return macTele;
         }

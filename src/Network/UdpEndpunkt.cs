@@ -19,7 +19,7 @@ namespace ZK2000_Armflash.Network
         public IPAddress ipAddress;
 
         public bool IsOpen;
-        public bool ThreadStop;
+        public volatile bool ThreadStop;
 
         public UdpClient client;
         Thread HorchThread;
@@ -43,45 +43,58 @@ namespace ZK2000_Armflash.Network
         /// </summary>
         private void listenThread()
         {
-            ThreadStop = false;
             String host = Dns.GetHostName();
             IPAddress[] localIPs = Dns.GetHostAddresses(host);
             // The broadcast endpoint is replaced on each Receive by the sender, so later Send and
-            // Answer calls go to the last sender.
+            // Answer calls go to the last sender; this machine's own telegrams leave it as it was.
             IPEndPoint _listEndPoint = new IPEndPoint(IPAddress.Broadcast, listenPort);
             listEndPoint = _listEndPoint;
             Console.WriteLine("ListenerThread gestartet: {0}", listEndPoint);
 
             while (!ThreadStop)
             {
-                if (client != null && client.Available > 0)
+                // A socket error, such as the answer to a send to a host without listener, is
+                // shown and the thread goes on.
+                try
                 {
-                    byte[] buff = client.Receive(ref this.listEndPoint);
-                    string ip = Encoding.ASCII.GetString(buff);
-                    Console.WriteLine("Empfangen {0} Bytes von {1}", buff.Length, listEndPoint);
-                    // Broadcasts sent by this computer come back to it and are dropped here.
-                    if (IsLocalIP(localIPs, listEndPoint) == true)
+                    if (client != null && client.Available > 0)
                     {
-                        Console.WriteLine("Local IP");
-                    }
-                    else
-                    {
+                        IPEndPoint lastSender = listEndPoint;
+                        byte[] buff = client.Receive(ref this.listEndPoint);
+                        string ip = Encoding.ASCII.GetString(buff);
+                        Console.WriteLine("Empfangen {0} Bytes von {1}", buff.Length, listEndPoint);
+                        // Broadcasts sent by this computer come back to it and are dropped here.
+                        if (IsLocalIP(localIPs, listEndPoint) == true)
+                        {
+                            Console.WriteLine("Local IP");
+                            listEndPoint = lastSender;
+                        }
+                        else
+                        {
 
-                        // ReceiveBuffer holds only the latest telegram, cut to 8192 bytes; the
-                        // queue keeps the full array.
-                        int copyLen = Math.Min(buff.Length, ReceiveBuffer.Length);
-                        Array.Copy(buff, ReceiveBuffer, copyLen);
-                        ReceiveLen = copyLen;
-                        empfQueue.Enqueue(buff);
+                            // ReceiveBuffer holds only the latest telegram, cut to 8192 bytes; the
+                            // queue keeps the full array.
+                            int copyLen = Math.Min(buff.Length, ReceiveBuffer.Length);
+                            Array.Copy(buff, ReceiveBuffer, copyLen);
+                            ReceiveLen = copyLen;
+                            lock (empfQueue)
+                            {
+                                empfQueue.Enqueue(buff);
+                            }
+                        }
+                    }
+                    // Staged sending: a caller sets SendBuffer, SendEndpoint, then SendLen last; the
+                    // thread sends and clears SendLen.
+                    if (SendLen != 0)
+                    {
+                        ReceiveLen = 0;
+                        this.client.Send(SendBuffer, SendLen, SendEndpoint);
+                        SendLen = 0;
                     }
                 }
-                // Staged sending: a caller sets SendBuffer, SendEndpoint, then SendLen last; the
-                // thread sends and clears SendLen.
-                if (SendLen != 0)
+                catch (SocketException e)
                 {
-                    ReceiveLen = 0;
-                    this.client.Send(SendBuffer, SendLen, SendEndpoint);
-                    SendLen = 0;
+                    Console.WriteLine(e.Message);
                 }
                 Thread.Sleep(1);
             }
@@ -120,6 +133,8 @@ namespace ZK2000_Armflash.Network
                     client = new UdpClient(endp);
                 }
                 client.EnableBroadcast = true;
+                // Cleared before the thread starts, so a Close right after Open is not undone.
+                ThreadStop = false;
                 HorchThread = new Thread(new ThreadStart(listenThread));
                 HorchThread.Start();
                 return true;
@@ -134,9 +149,10 @@ namespace ZK2000_Armflash.Network
 
         public bool Close()
         {
-            // Gives the thread 100 ms to see the flag before the socket closes.
+            // Waits for the thread to see the flag before the socket closes.
             ThreadStop = true;
-            Thread.Sleep(100);
+            if (HorchThread != null)
+                HorchThread.Join();
             if (client != null)
                 client.Close();
 

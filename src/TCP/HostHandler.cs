@@ -107,16 +107,19 @@ namespace ZK2000_Armflash.TCP
 			DateTime dt = DateTime.MinValue;
 			if (ret != null && ret.Length > 6) {
 				HostProtocol.REC rec = HostProtocol.REC.getInstance(ret, ret.Length);
-				// Out-of-range month, day or time bytes make the DateTime constructor throw here;
-				// Set_Time catches this, this method does not.
+				// Out-of-range month, day or time bytes make the DateTime constructor throw; as in
+				// Set_Time, MinValue is returned then.
 				if (rec != null && rec.DataLen > 6) {
-					dt = new DateTime(
-						rec.Data[0] + 2000,
-						(int)rec.Data[1],
-						(int)rec.Data[2],								
-						(int)(int)rec.Data[3],
-						(int)rec.Data[4],
-						(int)rec.Data[5]);
+					try {
+						dt = new DateTime(
+							rec.Data[0] + 2000,
+							(int)rec.Data[1],
+							(int)rec.Data[2],
+							(int)(int)rec.Data[3],
+							(int)rec.Data[4],
+							(int)rec.Data[5]);
+					} catch (ArgumentOutOfRangeException) {
+					}
 				}
 			}
 			return dt;
@@ -353,8 +356,8 @@ namespace ZK2000_Armflash.TCP
             int TypIndex = PLATINE_SIZE * PlatinenIndex + 5 + offset;               // 5 ist Typ
             int VersionsIndex = PLATINE_SIZE * PlatinenIndex + 1 + offset;          // 1,2 ist Version
  			s = null;
-			// This length check ignores offset.
-			if (data.Length < PLATINE_SIZE * (PlatinenIndex + 1))
+			// The check counts offset in, so the type byte at +5 lies inside data.
+			if (data.Length < PLATINE_SIZE * (PlatinenIndex + 1) + offset)
 				return 0;
 			s = $"Platine {PlatinenIndex + 1}: ";
 			if (data[TypIndex] == 0)                            // Typ=0 doppelt eingestecke Tuerplatine 3.5 Version

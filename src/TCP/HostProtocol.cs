@@ -95,6 +95,7 @@ namespace ZK2000_Armflash.TCP
                         dq.max += 2;		//Plus Ende Crc
                 }
                 dq.Data[dq.dLen++] = c;
+                dq.Stamp = zeit;
 
                 // The finished frame is copied to rData and ready set; the caller must read it
                 // before the next frame overwrites it.

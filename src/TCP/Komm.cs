@@ -149,12 +149,14 @@ namespace ZK2000_Armflash.TCP
 
         public void clearQ()
         {
-            this.dQ.Clear();
+            lock (this.dQ)
+                this.dQ.Clear();
         }
 
         public void clearSendQ()
         {
-            this.sendQ.Clear();
+            lock (this.sendQ)
+                this.sendQ.Clear();
         }
 
         /// <summary>
@@ -361,39 +363,52 @@ namespace ZK2000_Armflash.TCP
         /// </summary>
         protected void addQ(byte[] s)
         {
-            if (this.dQ.Count == Komm.QSIZE)
+            // The worker fills dQ and the form thread empties it, so each access holds its lock.
+            lock (this.dQ)
             {
-                this.dQ.Dequeue();
+                if (this.dQ.Count == Komm.QSIZE)
+                {
+                    this.dQ.Dequeue();
+                }
+                this.dQ.Enqueue(s);
             }
-            this.dQ.Enqueue(s);
         }
 
         protected void addSendQ(byte[] s)
         {
-            if (this.sendQ.Count == Komm.QSIZE)
+            lock (this.sendQ)
             {
-                this.sendQ.Dequeue();
-                Console.WriteLine("send voll");
+                if (this.sendQ.Count == Komm.QSIZE)
+                {
+                    this.sendQ.Dequeue();
+                    Console.WriteLine("send voll");
+                }
+                this.sendQ.Enqueue(s);
             }
-            this.sendQ.Enqueue(s);
         }
 
         protected byte[] getQ()
         {
-            if (this.dQ.Count == 0)
+            lock (this.dQ)
             {
-                return null;
+                if (this.dQ.Count == 0)
+                {
+                    return null;
+                }
+                return this.dQ.Dequeue();
             }
-            return this.dQ.Dequeue();
         }
 
         protected byte[] getSendQ()
         {
-            if (this.sendQ.Count == 0)
+            lock (this.sendQ)
             {
-                return null;
+                if (this.sendQ.Count == 0)
+                {
+                    return null;
+                }
+                return this.sendQ.Dequeue();
             }
-            return this.sendQ.Dequeue();
         }
 
         public void lausche()
@@ -514,6 +529,9 @@ namespace ZK2000_Armflash.TCP
             if (s != null)
             {
                 writeLen = s.Length;
+                // write accepts any length, so a longer frame gets a buffer of its size.
+                if (writeLen > writeBuf.Length)
+                    writeBuf = new byte[writeLen];
                 Array.Copy(s, writeBuf, writeLen);
             }
             if (writeLen > 0)

@@ -62,7 +62,6 @@ namespace ZK2000_Armflash.TCP
         {
             Console.WriteLine("TCP-ClientKomm-Thread wurde gestartet");
             terminated = false;
-            stop = false;
             while (!stop)
             {
                 Thread.Sleep(1);
@@ -102,7 +101,9 @@ namespace ZK2000_Armflash.TCP
             try
             {
                 // The worker starts before the connection is made; IsOpen stays false until
-                // Connect succeeds.
+                // Connect succeeds. stop is cleared before it starts, so a failed connect's
+                // base.Close is not undone by the worker.
+                stop = false;
                 worker = new Thread(new ThreadStart(threadRun));
                 worker.Name = ipAddr.ToString();
                 worker.Start();
@@ -123,6 +124,10 @@ namespace ZK2000_Armflash.TCP
             catch (Exception e)
             {
                 base.Close();
+                // The client that failed to connect is released.
+                if (socket != null)
+                    socket.Close();
+                socket = null;
                 Console.WriteLine("TcpClient Open: " + e.Message);
                 // After a failed connect, base.Close sets stop so the started worker leaves its
                 // loop; the exception is thrown again.
@@ -149,12 +154,10 @@ namespace ZK2000_Armflash.TCP
         public override int Close()
         {
             base.Close();
+            // Closed whether or not it is still connected, so its handle is released.
             if (socket != null)
             {
-                if (socket.Connected)
-                {
-                    socket.Close();
-                }
+                socket.Close();
             }
             socket = null;
             for (int i = 0; i < 30; i++)
@@ -184,7 +187,9 @@ namespace ZK2000_Armflash.TCP
                 avail = false;
             }
 
-            if (!this.socket.Connected)
+            // Close on another thread may clear socket at any time, so a copy is checked.
+            TcpClient client = this.socket;
+            if (client != null && !client.Connected)
             {
                 Console.WriteLine("ClientComm read1: nicht connected");
             }
@@ -211,6 +216,9 @@ namespace ZK2000_Armflash.TCP
             {
                 num = 0;
                 Console.WriteLine("Ex Read1 {0}", e.Message);
+                // As with a write failure, a broken connection is closed rather than polled on.
+                if (this.socket != null)
+                    this.Close();
             }
 
             if (num > 0)

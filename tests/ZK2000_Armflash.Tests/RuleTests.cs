@@ -57,6 +57,11 @@ namespace ZK2000_Armflash.Tests
 
             // a length running past the bytes received is rejected
             Assert.Null(HostProtocol.REC.getInstance(answer, answer.Length - 3));
+
+            // a ZK3000 board-version answer too short for its board behind the offset is left out
+            string board;
+            Assert.Equal(0, new HostHandler(null).PlatinenVersion3String(1, new byte[12], 1, out board));
+            Assert.Null(board);
         }
 
         [Fact]
@@ -95,6 +100,12 @@ namespace ZK2000_Armflash.Tests
             Assert.Null(MacConfigTele.GetInstance(request.Take(71).ToArray()));
             request[6] ^= 1;
             Assert.Null(MacConfigTele.GetInstance(request));
+
+            // a telegram read from behind the start of a receive buffer keeps all its data
+            byte[] poll = MacTele.Serialize(MacTele.GetInstance(MacTele.TELE_ART_POLL, new byte[] { 1, 2, 3 }, 3));
+            MacTele back2 = MacTele.Deserialize(new byte[5].Concat(poll).ToArray(), 5, poll.Length);
+            Assert.Equal(new byte[] { 1, 2, 3 }, back2.Data.Take(back2.DataLen));
+            Assert.Equal(3, back2.DataLen);
         }
 
         [Fact]
