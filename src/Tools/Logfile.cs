@@ -226,7 +226,6 @@ namespace ZK2000_Armflash.Tools
             // day only detects a rollover, which refreshes currDate and the offset. The first line
             // of each new day also gets a dd.MM.yyyy date line.
             int day = (int)(ticks / 86400000);
-	        tm = tm % 86400000;
 	        int hour = (tm / 3600000);
 	        tm = tm % 3600000;
 	        int min = (tm / 60000);
@@ -287,7 +286,6 @@ namespace ZK2000_Armflash.Tools
             int tm = (int)(ticks % 86400000);
 
             int day = (int)(ticks / 86400000);
-            tm = tm % 86400000;
             int hour = (tm / 3600000);
             tm = tm % 3600000;
             int min = (tm / 60000);
