@@ -401,7 +401,7 @@ namespace ZK2000_Armflash
             Cnv.short2Byte(pCrc16, header, 2);// Crc16 CheckSum
             main.Resultat("SendHeader crc {0:X04}  pCrc16 {1:X02}", firmware.header.Checksum16,
                 pCrc16);
-            int ret = sendBlock(tsgAddr, boardAddr, header, (int)sendLen);
+            int ret = sendBlock(tsgAddr, boardAddr, header, sendLen);
             if (ret > 0)
                 Console.WriteLine("ERR_FLASHHEADER {0:X04} {1}", block.Addr, ret - 1);
             else if (ret == -1)

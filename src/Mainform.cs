@@ -509,7 +509,7 @@ namespace ZK2000_Armflash
 			ushort listenPort=(ushort)udListenPort.Value;
 			// Lokale Adresse nehmen wir mal einfach die erste
 			// Erzeugen und Routing eintragen
-			Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[0], (int)listenPort);
+			Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[0], listenPort);
 			
 			// Port öffnen, Thread starten
 			udp.Open();
@@ -1623,7 +1623,7 @@ namespace ZK2000_Armflash
 			for (int i = 0; i < addresses.Count; i++)
 			{ // für alle Netzwerkadapter
 				// Erzeugen und Routing eintragen
-				Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[i], (int)listenPort); 
+				Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[i], listenPort); 
 
 				this.Resultat("{0,-15}:{1,5} ==>", addresses[i].ToString(), sendPort);
 				// Port öffnen, Thread starten
@@ -1851,10 +1851,10 @@ namespace ZK2000_Armflash
 
 			// Sent as a broadcast, so the controller is not addressed by its current IP. It can
 			// therefore be reached even if its settings do not match this network.
-			System.Net.IPEndPoint remoteEP = new System.Net.IPEndPoint(remIp, (int)remotePort);
+			System.Net.IPEndPoint remoteEP = new System.Net.IPEndPoint(remIp, remotePort);
 
 			// Erzeugen und Routing eintragen
-			Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[0], (int)listenPort);
+			Network.UdpEndpunkt udp = new Network.UdpEndpunkt(addresses[0], listenPort);
 			udp.Open();
 			
 

@@ -89,7 +89,7 @@ namespace ZK2000_Armflash.FirmwareHandling
                 // Achtung: Datei wird immer ab Addr 0 geladen !
 
                 // Header wird auch mit 0 kommen !
-                uint FlashAddr = (uint)0;
+                uint FlashAddr = 0;
                 while (Lines < MAX_BLOCKS)
                 {
                     int blockSize = BlockSize;
@@ -214,7 +214,7 @@ namespace ZK2000_Armflash.FirmwareHandling
         // ----------------------------------------------
         private static UInt32 calcChecksum(byte[] binData, int size)
         {
-            UInt32 ul, checkSum = (UInt32)0;
+            UInt32 ul, checkSum = 0;
 
             int i = 0;
             // A tail of 1 to 3 bytes is left out. Example: bytes 01 00 00 00 02 00 00 00 give 1 ^
@@ -226,7 +226,7 @@ namespace ZK2000_Armflash.FirmwareHandling
                     65536u * binData[i + 2] +
                     16777216u * binData[i + 3];
 
-                checkSum = (uint)(checkSum ^ ul);
+                checkSum = checkSum ^ ul;
 
                 i += 4;
             }

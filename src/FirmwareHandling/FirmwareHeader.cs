@@ -40,7 +40,7 @@ namespace ZK2000_Armflash.FirmwareHandling
 
         public FirmwareHeader(bool bPlatinenFirmware)
         {
-            ProgStart = (uint)0;
+            ProgStart = 0;
             IsPlatinenFirmware = bPlatinenFirmware;
         }
 
@@ -146,7 +146,7 @@ namespace ZK2000_Armflash.FirmwareHandling
             checkSum = 0;
             // XOR of little-endian 16-bit words; an odd last byte is ignored. Example: 01 02 03 04
             // gives 0x0201 ^ 0x0403 = 0x0602.
-            while (i + 1 < (int)size)
+            while (i + 1 < size)
             {
                 ul = (UInt16)(binData[i] + 256 * binData[i + 1]);
 
@@ -166,7 +166,7 @@ namespace ZK2000_Armflash.FirmwareHandling
             int i = 0;
             // Taking a start value lets the sum carry on across blocks, as the flash loop does.
             checkSum = startValue;
-            while (i + 1 < (int)size)
+            while (i + 1 < size)
             {
                 ul = (UInt16)(binData[i] + 256 * binData[i + 1]);
 

@@ -45,7 +45,7 @@ namespace ZK2000_Armflash.Network
         public static byte TELE_ACTION_STATUS = 6;
         public static byte TELE_ACTION_INIT = 7;
         public static byte TELE_ACTION_GET = 8;
-        public static byte TELE_ACTION_SUCCESS = (byte)0x80;
+        public static byte TELE_ACTION_SUCCESS = 0x80;
         public static ushort TELE_VERSION_GET_INPUTS = 1;
         public static ushort TELE_VERSION_FIRMWARE = 1;
         /// <summary>
@@ -89,7 +89,7 @@ namespace ZK2000_Armflash.Network
                 stream.WriteByte(macTele.TeleArt);
                 stream.WriteByte(macTele.TeleAction);
 
-                stream.Write(macTele.Data, 0, (int)macTele.DataLen);
+                stream.Write(macTele.Data, 0, macTele.DataLen);
                 ret = stream.ToArray();
             }
             return (ret);

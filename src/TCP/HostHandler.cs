@@ -115,7 +115,7 @@ namespace ZK2000_Armflash.TCP
 							rec.Data[0] + 2000,
 							(int)rec.Data[1],
 							(int)rec.Data[2],
-							(int)(int)rec.Data[3],
+							(int)rec.Data[3],
 							(int)rec.Data[4],
 							(int)rec.Data[5]);
 					} catch (ArgumentOutOfRangeException) {
@@ -133,12 +133,12 @@ namespace ZK2000_Armflash.TCP
 		{
 			byte[] timeData = new byte[6];
 			int dataLen = 0;
-			timeData[dataLen++] = (byte)((int)(dt.Year % 100));
-			timeData[dataLen++] = (byte)((int)dt.Month);
-			timeData[dataLen++] = (byte)((int)dt.Day);
-			timeData[dataLen++] = (byte)((int)dt.Hour);
-			timeData[dataLen++] = (byte)((int)dt.Minute);
-			timeData[dataLen++] = (byte)((int)dt.Second);
+			timeData[dataLen++] = (byte)(dt.Year % 100);
+			timeData[dataLen++] = (byte)dt.Month;
+			timeData[dataLen++] = (byte)dt.Day;
+			timeData[dataLen++] = (byte)dt.Hour;
+			timeData[dataLen++] = (byte)dt.Minute;
+			timeData[dataLen++] = (byte)dt.Second;
 
 			byte[] setTimeCmd = HostProtocol.genCmd(addr, HostProtocol.CMD_SETTIME, timeData, dataLen);
 			byte[] ret = HostProtocol.sendCmd(client, setTimeCmd, 1000);

@@ -135,7 +135,7 @@ namespace ZK2000_Armflash.Tools {
             // Digits map directly, e.g. '7' (55) - 48 = 7. Letters land above 9: 'A' (65) gives 17
             // and 'a' (97) gives 49. Masking with 31 folds both cases to 17, and subtracting 7
             // gives 10.
-            int overflowcheck = (int)(ascii);
+            int overflowcheck = ascii;
             overflowcheck -= 48;
 
             // Only digit characters stay at 9 or below, so every other character takes the letter
@@ -332,7 +332,7 @@ namespace ZK2000_Armflash.Tools {
             }
 
             ascii = builder.ToString();
-            return (int)(ascii.Length);
+            return ascii.Length;
         }
 
 
@@ -370,7 +370,7 @@ namespace ZK2000_Armflash.Tools {
             }
 
             ascii = builder.ToString();
-            return (int)(ascii.Length);
+            return ascii.Length;
         }
 
         /// <summary>

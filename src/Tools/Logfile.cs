@@ -220,7 +220,7 @@ namespace ZK2000_Armflash.Tools
 
             // TickCount is read unsigned and summed in 64 bits, so it neither turns negative
             // after about 25 days nor overflows when the offset is added.
-            long ticks = (uint)Environment.TickCount + (long)echtzeit;
+            long ticks = (uint)Environment.TickCount + echtzeit;
             int tm = (int)(ticks % 86400000);
 
             // day only detects a rollover, which refreshes currDate and the offset. The first line
@@ -282,7 +282,7 @@ namespace ZK2000_Armflash.Tools
         /// </summary>
         public String getTimeString()
         {
-            long ticks = (uint)Environment.TickCount + (long)echtzeit;
+            long ticks = (uint)Environment.TickCount + echtzeit;
             int tm = (int)(ticks % 86400000);
 
             int day = (int)(ticks / 86400000);
