@@ -129,8 +129,7 @@ namespace ZK2000_Armflash
         {
             if (!IsMacClient)
             {
-                string[] ret = hostHandler.GetPlatinenVersion(client, addr, IsZk3000Controller);
-                return ret;
+                return hostHandler.GetPlatinenVersion(client, addr, IsZk3000Controller);
             }
             else
                 return null;
@@ -350,7 +349,6 @@ namespace ZK2000_Armflash
                     }
                     else if (ret == -1)
                     {
-                        int rAddr = (int)Cnv.byte2Int(sendData, 0);
                         main.Resultat("ERR_FLASH_NOANSWER {0:X04} Addr {1:X02} {2:X02}",
                            block.Addr, sendData[0], sendData[1]);
                         Console.WriteLine("ERR_FLASH_NOANSWER {0:X04}", block.Addr);
@@ -426,7 +424,6 @@ namespace ZK2000_Armflash
             if (answer != null && answer.Length >= 3)
             {
                 ret = answer[0];
-                int rAddr = Cnv.byte2Short(answer, 1);
             }
             return ret;
         }
@@ -458,7 +455,6 @@ namespace ZK2000_Armflash
             }
 
             FirmwareHandling.Firmware.FirmwareBlock block = main.firmware.binList[blockNo];
-            int addr16 = (int)(block.Addr);
             // Four extra bytes, because the reply carries the block number in front of the content.
             byte[] blockData = new byte[block.Content.Length + 4];
 

@@ -930,9 +930,7 @@ namespace ZK2000_Armflash
 
 		internal int sendBlock(byte tsgAddr, byte flag, uint adr, byte [] flashData)
 		{
-			int result = 0;
-			result = tsg8.SendProgData(tsgAddr, flag, adr, flashData); 
-			return result;
+			return tsg8.SendProgData(tsgAddr, flag, adr, flashData);
 		}
 		private bool GetSteuerung(byte addr)
 		{
@@ -1299,16 +1297,12 @@ namespace ZK2000_Armflash
 
 		internal int readSDBlock(byte tsgAddr, byte flag, uint adr, byte[] flashData)
 		{
-			int result = 0;
-			result = tsg8.readSDBlock(tsgAddr, flag, adr, flashData); 
-			return result;
+			return tsg8.readSDBlock(tsgAddr, flag, adr, flashData);
 		}
 
 		internal int ReadMemoProg(byte tsgAddr, byte flag, uint adr, byte[] flashData)
 		{
-			int result = 0;
-			result = tsg8.ReadMemoProg(tsgAddr, flag, adr, flashData); 
-			return result;
+			return tsg8.ReadMemoProg(tsgAddr, flag, adr, flashData);
 		}
 
 

@@ -32,9 +32,7 @@ namespace ZK2000_Armflash.TCP
 			HostProtocol.REC rec = HostProtocol.REC.getInstance(pr.rData, pr.rLen);
 			if (rec == null)
 				return 0;
-            int ret = this.handle(rec);
-
-			return ret;
+			return this.handle(rec);
 		}
 
 		/// <summary>
@@ -62,8 +60,6 @@ namespace ZK2000_Armflash.TCP
 
 			if (rec == null)
 				return -1;
-
-			string s1 = rec.ToString();
 
 			byte cmd = rec.Cmd;
 			
@@ -375,7 +371,6 @@ namespace ZK2000_Armflash.TCP
         /// </summary>
         private string GetPlatinenTyp(byte platinenTyp)
         {
-            string s = "";
             switch ((char)platinenTyp) {
             case 'D': return "Tür RS485Leser direkt";
             case 'M': return "Tür Multireader";
@@ -388,8 +383,7 @@ namespace ZK2000_Armflash.TCP
 
 			default: break;
             }
-            s = $"Unbekannt: 0x{platinenTyp:X02}";
-            return s;
+            return $"Unbekannt: 0x{platinenTyp:X02}";
         }
 
         /// <summary>
