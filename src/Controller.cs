@@ -153,7 +153,7 @@ namespace ZK2000_Armflash
                 waitSteuer(main.WaitSteuerungTimeout);
                 // The address passed in is overwritten, so control is always requested from
                 // address 0x01, the main unit.
-                addr = 0x01;
+                addr = HostProtocol.ADR_MASTER;
                 return hostHandler.getSteuer(client, addr);
             }
             else
@@ -323,7 +323,7 @@ namespace ZK2000_Armflash
                     byte[] sendData = new byte[block.Content.Length + 4]; // + crc16
                     // The first 4 bytes carry the block address offset by 16 (the header length);
                     // bytes 2..3 are then overwritten with the CRC.
-                    Cnv.int2Byte(block.Addr + 16, sendData, 0);
+                    Cnv.int2Byte(block.Addr + FirmwareHandling.FirmwareHeader.SIZE_HEADER, sendData, 0);
                     Array.Copy(block.Content, 0, sendData, 4, block.Content.Length);
                     // The CRC runs over every block sent so far, starting from the header's value.
                     // Each block therefore depends on all earlier ones, so skipping or reordering
@@ -383,13 +383,13 @@ namespace ZK2000_Armflash
             FirmwareHandling.Firmware.FirmwareBlock block = firmware.binList[0];
             // Layout: 4 bytes of address and CRC, then the 16-byte board header, then the content
             // of block 0.
-            int sendLen = 16 + block.Content.Length + 4;
+            int sendLen = FirmwareHandling.FirmwareHeader.SIZE_HEADER + block.Content.Length + 4;
 
             byte[] header = new byte[sendLen];
             byte[] headPart = firmware.getPlatinenHeader();
 
             Cnv.int2Byte(block.Addr, header, 0);
-            Array.Copy(headPart, 0, header, 4, 16);
+            Array.Copy(headPart, 0, header, 4, FirmwareHandling.FirmwareHeader.SIZE_HEADER);
             Array.Copy(block.Content, 0, header, 20, block.Content.Length);
 
             pCrc16 = 0;

@@ -293,11 +293,11 @@ namespace ZK2000_Armflash
 			// Door and relay boards are flashed in 64-byte blocks and the CPU in 128-byte blocks.
 			// The checkbox must be set before the file is loaded, because the block split happens
 			// here.
-			int blockSize = 128;
+			int blockSize = FirmwareHandling.Firmware.DEF_BLOCKSIZE;
 			bool bPlatine = cbTunnel.Checked;
 			if(bPlatine)
 			{
-				blockSize = 64;
+				blockSize = FirmwareHandling.Firmware.DEF_PLATINENBLOCKSIZE;
 			}
 			// GetInstance reads open1.FileName, not the parameter.
 			firmware = FirmwareHandling.Firmware.GetInstance(open1.FileName,blockSize, cbTunnel.Checked);
@@ -937,13 +937,13 @@ namespace ZK2000_Armflash
 			tsg8.waitSteuer(WaitSteuerungTimeout);
 			// The parameter is overwritten, so the control is always requested for address 1,
 			// whatever TSG address the caller passes.
-			addr = 1;
+			addr = TCP.HostProtocol.ADR_MASTER;
 			return tsg8.getSteuer(addr);
 		}
 		private void ReleaseSteuerung(byte addr)
 		{
 			// As in GetSteuerung, the release always goes to address 1.
-			addr = 1;
+			addr = TCP.HostProtocol.ADR_MASTER;
 			tsg8.releaseSteuer(addr);
 		}
 
@@ -1935,7 +1935,7 @@ namespace ZK2000_Armflash
 			macState.SetMacAddr(eUdpMacAdd.Text);
 			Array.Copy(Encoding.Default.GetBytes("@ask@"), macState.hdr, macState.hdr.Length);
 			Array.Copy(Encoding.Default.GetBytes("IXDALIN-AMC"), macState.kennung, macState.kennung.Length);
-			macState.teleTyp = 0x21;
+			macState.teleTyp = MacConfigTele.TYP_SET_CONFIG;
 			// The fill fields are set to 0xff before serialising.
 			for (int i = 0; i < macState.fill_1.Length; i++)
 			{

@@ -158,7 +158,7 @@ namespace ZK2000_Armflash.Network
             mtel.TeleArt = cmd;
             Array.Copy(data, offset, mtel.Data, 0, dataLength);
             mtel.DataLen = (ushort)dataLength;
-            mtel.TeleLen = (ushort)(mtel.DataLen + 12);
+            mtel.TeleLen = (ushort)(mtel.DataLen + HOST_HEADER_SIZE);
             return mtel;
         }
 

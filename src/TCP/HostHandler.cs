@@ -208,7 +208,7 @@ namespace ZK2000_Armflash.TCP
 		private List<string> PlatinenVersion2000ToString(byte[] data, int offset, int dataLen)
 		{
 			List<string> slist = new List<string>();
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < Controller.MAX_PLATINEN; i++) {
 				string s = "";
 				PlatinenVersion2String(i, data, offset, out s);
 				if (s != null) {
@@ -225,7 +225,7 @@ namespace ZK2000_Armflash.TCP
 		private List<string> PlatinenVersion3000ToString(byte[] data, int offset, int dataLen)
 		{
 			List<string> slist = new List<string>();
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < Controller.MAX_PLATINEN; i++) {
                 string s = "";
                 PlatinenVersion3String(i, data, offset, out s);
                 if (s != null) {

@@ -404,7 +404,7 @@ namespace ZK2000_Armflash.TCP
             {
                 byte[] cmd1 = new byte[dataLen + 7];
                 int n = 0;
-                cmd1[n++] = 0x02;                     // [STX]
+                cmd1[n++] = STX;                      // [STX]
                 cmd1[n++] = (byte)(dataLen + 4);    // [len] laenge bis Crc-Ende
                 cmd1[n++] = adr;                    // [adr] ZK485-Schliessboard-Daten
                 cmd1[n++] = abs;					//[abs]     ein-Türsteuereung
