@@ -369,7 +369,7 @@ namespace ZK2000_Armflash
             main.progress.Value = 0;
             client.showTimeout = 0;
             if (numErrors == 0) // Keine Fehler beim Flashen
-                orgNok = true; ;
+                orgNok = true;
 
 
             return orgNok;

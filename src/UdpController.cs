@@ -16,7 +16,7 @@ namespace ZK2000_Armflash
             if (Config == null)
             {
                return null;
-            };
+            }
 
             return Config.GetIpAddr();
         }

@@ -84,8 +84,6 @@ namespace ZK2000_Armflash.FirmwareHandling
 
                 Lines = 0;
 
-                Lines = 0;
-
                 // Achtung: Datei wird immer ab Addr 0 geladen !
 
                 // Header wird auch mit 0 kommen !

@@ -50,7 +50,7 @@ namespace ZK2000_Armflash.FirmwareHandling
             // and lower checksum at 10 and 12. Sizes above 65535 are cut to 16 bits.
             byte[] header = new byte[SIZE_HEADER];
 
-            Cnv.short2Byte((UInt16)this.ProgStart, header, 0); ;
+            Cnv.short2Byte((UInt16)this.ProgStart, header, 0);
             Cnv.short2Byte((UInt16)ProgSize, header, 4);
             Cnv.short2Byte(Checksum16, header, 6);
             Cnv.short2Byte(Version16, header, 8);

@@ -69,7 +69,7 @@ namespace ZK2000_Armflash.TCP
                 if (dq.dLen > 0) {
                     Array.Copy(dq.Data, dq.Rest, dq.dLen);
                 }
-                dq.rLen = dq.dLen; ;
+                dq.rLen = dq.dLen;
                 dq.dFlag = DS_LAUSCHEN;
             }
 
