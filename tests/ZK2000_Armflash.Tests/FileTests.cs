@@ -58,7 +58,7 @@ namespace ZK2000_Armflash.Tests
     }
 
     /// <summary>
-    /// Job 9 (firmware file chosen) and the file half of job 16 (reader file chosen).
+    /// A firmware file chosen and a reader file chosen.
     /// </summary>
     public class FileTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace ZK2000_Armflash.Tests
 {
     /// <summary>
-    /// Jobs 1, 6, 7 and 8: settings, own addresses, menu, console and result boxes, tooltips.
+    /// Settings, own addresses, menu, console and result boxes, tooltips.
     /// </summary>
     public class ScreenTests
     {

@@ -8,8 +8,8 @@ using Xunit;
 namespace ZK2000_Armflash.Tests
 {
     /// <summary>
-    /// Jobs 2, 10 to 13, 15 and 16 over TCP against the stand-in, through the handlers and the
-    /// steps below their confirmations.
+    /// Connection, flashing, version and header, compares, network settings and the multireader
+    /// over TCP against the stand-in, through the handlers and the steps below their confirmations.
     /// </summary>
     public class TcpTests : FormTest
     {

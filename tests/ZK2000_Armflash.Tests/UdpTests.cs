@@ -6,7 +6,7 @@ using Xunit;
 namespace ZK2000_Armflash.Tests
 {
     /// <summary>
-    /// Jobs 3, 4, 5 and 14 over UDP against the stand-in.
+    /// Discovery, poll, configuration sending and firmware flashing over UDP against the stand-in.
     /// </summary>
     public class UdpTests : FormTest
     {
