@@ -210,12 +210,12 @@ namespace ZK2000_Armflash
         {
             if (!IsMacClient)
             {
-                // orgNok is true here, so flashFirmware16 always runs; after that it holds the
+                // bOk is true here, so flashFirmware16 always runs; after that it holds the
                 // flash result.
-                bool orgNok = true;
+                bool bOk = true;
 
-                if (orgNok)
-                    orgNok = flashFirmware16(tsgAddr, firmware, boardAddr);
+                if (bOk)
+                    bOk = flashFirmware16(tsgAddr, firmware, boardAddr);
                 else
                     main.Resultat("Fehler Start Flash 16");
 
@@ -223,11 +223,11 @@ namespace ZK2000_Armflash
                 // flash mode.
                 int stopRet = this.stopFlash16(tsgAddr, boardAddr);
 
-                if (orgNok)
+                if (bOk)
                     main.Resultat("Flashen erfolgreich  stop = {0}", stopRet);
                 else
                     main.Resultat("Fehler Flashen stop = {0}", stopRet);
-                return orgNok;
+                return bOk;
             }
             else
                 return false;
@@ -236,7 +236,7 @@ namespace ZK2000_Armflash
         // -----------------------------------------------
         private bool flashFirmware16(byte tsgAddr, FirmwareHandling.Firmware firmware, byte boardAddr)
         {
-            bool orgNok = false;
+            bool bOk = false;
             int numErrors = 0;
             bool bSteuer = false;
             int tickStart = 0;
@@ -258,19 +258,19 @@ namespace ZK2000_Armflash
             {
                 // The header is tried twice before flashing is abandoned. It also resets pCrc16,
                 // which the blocks below carry forward.
-                orgNok = sendHeader(tsgAddr, boardAddr, firmware);
-                if (!orgNok)
+                bOk = sendHeader(tsgAddr, boardAddr, firmware);
+                if (!bOk)
                     // wiederholen InitBlock
-                    orgNok = sendHeader(tsgAddr, boardAddr, firmware);
-                if (!orgNok)
+                    bOk = sendHeader(tsgAddr, boardAddr, firmware);
+                if (!bOk)
                 {
                     main.Resultat("Fehler Flash 16 SendHeader");
-                    return orgNok;
+                    return bOk;
                 }
             }
             // Gives the board time to handle the header before the first data block arrives.
             Thread.Sleep(200);
-            orgNok = false;
+            bOk = false;
             client.showTimeout = 1;
             main.progress.Maximum = firmware.binList.Count;
 
@@ -369,10 +369,10 @@ namespace ZK2000_Armflash
             main.progress.Value = 0;
             client.showTimeout = 0;
             if (numErrors == 0) // Keine Fehler beim Flashen
-                orgNok = true;
+                bOk = true;
 
 
-            return orgNok;
+            return bOk;
         }
 
         // ------------------------------------------------------------

@@ -14,7 +14,7 @@ namespace ZK2000_Armflash.Tools
     class Blowfish
     {
         public static BLOWFISH_CTX BlowfishCtxMac = new BLOWFISH_CTX();
-        public const int MAXKEYbyteS = 56;
+        public const int MAXKEYBYTES = 56;
         public const int N = 16;
         public static readonly uint[] ORIG_P = { 0x243F6A88, 0x85A308D3,
             0x13198A2E, 0x03707344,0xA4093822, 0x299F31D0,
