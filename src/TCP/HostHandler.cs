@@ -152,7 +152,7 @@ namespace ZK2000_Armflash.TCP
 							(int)rec.Data[3],
 							(int)rec.Data[4],
 							(int)rec.Data[5]);
-					} catch (Exception ex) {
+					} catch (Exception) {
 					}
 				}
 			}

@@ -35,7 +35,7 @@ namespace ZK2000_Armflash.Tests
             g.Close();
             Mainform h = Ui.Open();
             Assert.Equal(1000u, h.WaitSteuerungTimeout);
-            Assert.Equal(1, h.cbIpTsg8.Items.Count);
+            Assert.Single(h.cbIpTsg8.Items);
             h.Close();
         }
 
